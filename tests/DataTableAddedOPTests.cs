@@ -68,7 +68,7 @@ namespace BT_Mesh.Tests
             Assert.Equal(9, read.Columns.Count);
             Assert.Equal(op.dt.Rows[1].ItemArray, read.Rows[1].ItemArray);
             File.Delete(xml);
-            Assert.Equal(0, op.ReadFromXml(xml).Columns.Count);
+            Assert.Empty(op.ReadFromXml(xml).Columns);
         }
     }
 }
