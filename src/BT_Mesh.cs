@@ -175,7 +175,8 @@ namespace BT_Mesh
             // ToCSV writes the CRLF as a space, and ImportToTable turns it back in these columns.
             info.AddTime = System.DateTime.Now.ToString("yyyy-MM-dd\r\nHH:mm:ss");
             info.UpdateTime = info.AddTime;
-            deviceAdded.DataTableAddAndSaveRows(info);
+            if (!deviceAdded.DataTableAddAndSaveRows(info))
+                MessageBox.Show("设备列表保存失败");
         }
 
         //事件：网络参数设置

@@ -81,11 +81,11 @@ namespace BT_Mesh
        }
        /// <summary>
        /// This is the same as DataTableAddRows, but it then rewrites the whole CSV next to the
-       /// executable, named after the table.
+       /// executable, named after the table. It returns false when the file could not be written.
        /// </summary>
-       public void DataTableAddAndSaveRows(DeviceAdded info)
+       public bool DataTableAddAndSaveRows(DeviceAdded info)
        {
-           if (dt == null) return;
+           if (dt == null) return false;
            DataRow row = dt.NewRow();   //创建行
            row[0] = info.Name;
            row[1] = info.Mac;
@@ -98,12 +98,12 @@ namespace BT_Mesh
            row[8] = info.UpdateTime;
            dt.Rows.Add(row);  //加入行
            // The file name comes from TableName, so a table with an empty name saves as ".csv".
-           ToCSV(dt, Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\" + dt.TableName + ".csv",colume);
+           return ToCSV(dt, Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\" + dt.TableName + ".csv",colume);
        }
-       public void DataTableSave()
+       public bool DataTableSave()
        {
-           if (dt == null) return;   
-           ToCSV(dt, Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\" + dt.TableName + ".csv",colume);
+           if (dt == null) return false;   
+           return ToCSV(dt, Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\" + dt.TableName + ".csv",colume);
        }
        /// <summary>
        /// This returns the index of the first row whose mac matches, or -1 when none does or dt is
@@ -287,6 +287,7 @@ namespace BT_Mesh
        }
        public bool WriteToXml(DataTable dt, string address)
        {
+           System.Xml.XmlTextWriter tw = null;
            try
            {
                if (File.Exists(address))
@@ -296,7 +297,7 @@ namespace BT_Mesh
 
                // The text is encoded as GBK. Any reader of this file has to decode it with the
                // same encoding.
-               System.Xml.XmlTextWriter tw = new System.Xml.XmlTextWriter(address, System.Text.Encoding.GetEncoding("GBK"));
+               tw = new System.Xml.XmlTextWriter(address, System.Text.Encoding.GetEncoding("GBK"));
                tw.Formatting = System.Xml.Formatting.Indented;
                tw.WriteStartDocument();
                tw.WriteComment("DataTable: " + dt.TableName);
@@ -334,6 +335,11 @@ namespace BT_Mesh
            {
                Console.WriteLine(e.Message);
                return false;
+           }
+           finally
+           {
+               // A write that throws leaves the file closed, not open and locked.
+               if (tw != null) tw.Close();
            }
 
            return true;

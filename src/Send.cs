@@ -538,7 +538,8 @@ namespace BT_Mesh
         //事件：数据发送函数
         private void buttonSendData_Click(object sender, System.EventArgs e)
         {
-            if (textBoxSendArea.Text == "")
+            // The grey hint counts as no data.
+            if (textBoxSendArea.Text == "" || !textboxHasText)
             {
                 MessageBox.Show("发送数据不能为空");
             }
@@ -549,9 +550,9 @@ namespace BT_Mesh
             else
             {
                 // Channel is checked against 0 to 95 again here because the box can still hold a
-                // value that TextChanged warned about.
-                short chanel_a = Convert.ToInt16(textBoxChannel.Text);
-                if (chanel_a < 0 || chanel_a > 95)
+                // value that TextChanged warned about. Text that is no 16-bit number is out of range too.
+                short chanel_a;
+                if (!short.TryParse(textBoxChannel.Text, out chanel_a) || chanel_a < 0 || chanel_a > 95)
                 {
                     MessageBox.Show("信道设置范围：0~95");
                 }
@@ -570,7 +571,7 @@ namespace BT_Mesh
                     // send_text is built but the frame is taken from strTobyte on the full text,
                     // which removes spaces itself.
                     send_text = textBoxSendArea.Text.Replace(" ", "");
-                    bytes_data_addr = strTobyte(textBoxDstAddr.Text.Replace("0x", ""));
+                    bytes_data_addr = strTobyte(textBoxDstAddr.Text.Replace("0x", "").PadLeft(4, '0'));
 
                     byte[] bytes_send = strTobyte(textBoxSendArea.Text);
                     // Frame layout is a 13-byte header, then the payload, then a 2-byte CRC, so
@@ -584,8 +585,9 @@ namespace BT_Mesh
                     // payload that is 11, so byte 3 = 0x0B and byte 4 = 0x00.
                     bytes_send_All[3] = (byte)((bytes_send.Length + 8) % 256);
                     bytes_send_All[4] = (byte)((bytes_send.Length + 8) / 256);
-                    // The address text must parse to at least two bytes. It goes out low byte
-                    // first: "1000" parses to {0x10, 0x00}, so byte 5 = 0x00 and byte 6 = 0x10.
+                    // The address text is padded with zeros to four digits, so it parses to at least
+                    // two bytes. It goes out low byte first: "1000" parses to {0x10, 0x00}, so
+                    // byte 5 = 0x00 and byte 6 = 0x10.
                     bytes_send_All[5] = bytes_data_addr[1];
                     bytes_send_All[6] = bytes_data_addr[0];
                     bytes_send_All[7] = 0x00;
@@ -635,11 +637,10 @@ namespace BT_Mesh
             {
                 Com_Read_ByteLength = Com_Port.BytesToRead;
 
-                // With fewer than 6 bytes waiting, they are read into the start of buf. Any
-                // partial frame gathered earlier is dropped.
-                if (Com_Read_ByteLength < 6)
+                // Until the 6-byte header is complete, the bytes waiting are added to buf after
+                // the part of the frame gathered earlier.
+                if (Buf_StartPositionh + Com_Read_ByteLength < 6)
                 {
-                    Buf_StartPositionh = 0;
                     Com_Port.Read(buf, Buf_StartPositionh, Com_Read_ByteLength);
                     Buf_StartPositionh = Buf_StartPositionh + Com_Read_ByteLength;
                     return;
@@ -653,9 +654,14 @@ namespace BT_Mesh
                         Com_Port.DiscardInBuffer();
                         return;
                     }
-                    Com_Port.Read(buf, Buf_StartPositionh, 6);
+                    // Only the header bytes not yet in buf are read, so a frame's tail is never read
+                    // past.
+                    if (Buf_StartPositionh < 6)
+                    {
+                        Com_Port.Read(buf, Buf_StartPositionh, 6 - Buf_StartPositionh);
+                        Buf_StartPositionh = 6;
+                    }
                     Com_Read_ByteLength = Com_Port.BytesToRead;
-                    Buf_StartPositionh = Buf_StartPositionh + 6;
                     // Bytes 4-5 of an incoming frame give its data length, low byte first. The
                     // whole frame is that length plus 8 bytes.
                     int data_length = buf[5] * 256 + buf[4];
@@ -843,12 +849,13 @@ private void sendBytes(byte[] command) {
         private byte[] strTobyte(string hexString)
         {
             hexString = hexString.Replace(" ", "");
-            // An odd number of hex digits leaves the last pair as a digit and a space.
+            // An odd number of hex digits leaves the last pair as a digit and a space, which is
+            // read as that one digit.
             if ((hexString.Length % 2) != 0)
                 hexString += " ";
             byte[] returnBytes = new byte[hexString.Length / 2];
             for (int i = 0; i < returnBytes.Length; i++)
-                returnBytes[i] = Convert.ToByte(hexString.Substring(i * 2, 2),16);
+                returnBytes[i] = Convert.ToByte(hexString.Substring(i * 2, 2).Trim(),16);
             return returnBytes;
         }
 
@@ -858,8 +865,8 @@ private void sendBytes(byte[] command) {
         {
             if (textBoxChannel.Text != "")
             {
-                short chanel_a = Convert.ToInt16(textBoxChannel.Text);
-                if (chanel_a < 0 || chanel_a > 95)
+                short chanel_a;
+                if (!short.TryParse(textBoxChannel.Text, out chanel_a) || chanel_a < 0 || chanel_a > 95)
                 {
                     MessageBox.Show("信道设置范围：0~95");
                 }
