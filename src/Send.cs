@@ -414,7 +414,7 @@ namespace BT_Mesh
         private bool Closing = false;//是否正在关闭串口  
         private bool Opencom_success_flag = false;
         private int Com_Read_ByteLength = 0;
-        private int Buf_StartPositionh = 0;
+        private int Buf_StartPosition = 0;
         private int Com_ByteLength = 0;
         private byte[] buf = new byte[4096];
         private string recv = "";
@@ -639,27 +639,27 @@ namespace BT_Mesh
 
                 // Until the 6-byte header is complete, the bytes waiting are added to buf after
                 // the part of the frame gathered earlier.
-                if (Buf_StartPositionh + Com_Read_ByteLength < 6)
+                if (Buf_StartPosition + Com_Read_ByteLength < 6)
                 {
-                    Com_Port.Read(buf, Buf_StartPositionh, Com_Read_ByteLength);
-                    Buf_StartPositionh = Buf_StartPositionh + Com_Read_ByteLength;
+                    Com_Port.Read(buf, Buf_StartPosition, Com_Read_ByteLength);
+                    Buf_StartPosition = Buf_StartPosition + Com_Read_ByteLength;
                     return;
                 }
                 else
                 {
                     // Guard so the 6-byte header read below cannot run past the end of buf.
-                    if (Buf_StartPositionh + 6 > buf.Length)
+                    if (Buf_StartPosition + 6 > buf.Length)
                     {
-                        Buf_StartPositionh = 0;
+                        Buf_StartPosition = 0;
                         Com_Port.DiscardInBuffer();
                         return;
                     }
                     // Only the header bytes not yet in buf are read, so a frame's tail is never read
                     // past.
-                    if (Buf_StartPositionh < 6)
+                    if (Buf_StartPosition < 6)
                     {
-                        Com_Port.Read(buf, Buf_StartPositionh, 6 - Buf_StartPositionh);
-                        Buf_StartPositionh = 6;
+                        Com_Port.Read(buf, Buf_StartPosition, 6 - Buf_StartPosition);
+                        Buf_StartPosition = 6;
                     }
                     Com_Read_ByteLength = Com_Port.BytesToRead;
                     // Bytes 4-5 of an incoming frame give its data length, low byte first. The
@@ -667,26 +667,26 @@ namespace BT_Mesh
                     int data_length = buf[5] * 256 + buf[4];
                     // A frame that cannot fit in buf, or whose end was already read past, is
                     // dropped along with everything waiting in the port.
-                    if (data_length + 8 > buf.Length || Buf_StartPositionh > data_length + 8)
+                    if (data_length + 8 > buf.Length || Buf_StartPosition > data_length + 8)
                     {
-                        Buf_StartPositionh = 0;
+                        Buf_StartPosition = 0;
                         Com_Port.DiscardInBuffer();
                         return;
                     }
                     // Not all of the frame has arrived yet. What is there is kept in buf, and the
-                    // next DataReceived event continues at Buf_StartPositionh.
-                    if (Buf_StartPositionh + Com_Read_ByteLength < data_length + 8)
+                    // next DataReceived event continues at Buf_StartPosition.
+                    if (Buf_StartPosition + Com_Read_ByteLength < data_length + 8)
                     {
-                        Com_Port.Read(buf, Buf_StartPositionh, Com_Read_ByteLength);
-                        Buf_StartPositionh = Buf_StartPositionh + Com_Read_ByteLength;
+                        Com_Port.Read(buf, Buf_StartPosition, Com_Read_ByteLength);
+                        Buf_StartPosition = Buf_StartPosition + Com_Read_ByteLength;
                         return;
                     }
                     else
                     {
                         // Only the rest of this frame is read, so bytes of a following frame stay
                         // in the port buffer for the next event.
-                        Com_Port.Read(buf, Buf_StartPositionh, data_length + 8 - Buf_StartPositionh);
-                        Buf_StartPositionh = 0;
+                        Com_Port.Read(buf, Buf_StartPosition, data_length + 8 - Buf_StartPosition);
+                        Buf_StartPosition = 0;
                         Com_ByteLength = (int)(data_length + 8);
 
                         // Frames not starting with 0x87 are consumed but not shown.
