@@ -155,7 +155,7 @@ namespace BT_Mesh
        /// This returns the mac of the first row with this name, or an empty string when no row
        /// matches.
        /// </summary>
-       public string DataTableFindByName2(string name)
+       public string DataTableFindMacByName(string name)
        {
            string mac = "";
            if (dt == null) return mac;

@@ -24,8 +24,8 @@ namespace BT_Mesh.Tests
             Assert.Equal(1, op.DataTableFindByNetwork("2000"));
             Assert.Equal(0, op.DataTableFindByName("lamp"));
             Assert.Equal(-1, op.DataTableFindByMac("AA:09"));
-            Assert.Equal("AA:02", op.DataTableFindByName2("fan"));
-            Assert.Equal("", op.DataTableFindByName2("door"));
+            Assert.Equal("AA:02", op.DataTableFindMacByName("fan"));
+            Assert.Equal("", op.DataTableFindMacByName("door"));
             Assert.Equal("fan", op.DataTableInfoByMac("AA:02").Name);
             Assert.Equal("2026-12-13\r\n10:00:00", op.DataTableInfoByNetwork("2000").AddTime);
             Assert.Equal("", op.DataTableInfoByNetwork("9000").Mac);
