@@ -551,8 +551,8 @@ namespace BT_Mesh
             {
                 // Channel is checked against 0 to 95 again here because the box can still hold a
                 // value that TextChanged warned about. Text that is no 16-bit number is out of range too.
-                short chanel_a;
-                if (!short.TryParse(textBoxChannel.Text, out chanel_a) || chanel_a < 0 || chanel_a > 95)
+                short channel;
+                if (!short.TryParse(textBoxChannel.Text, out channel) || channel < 0 || channel > 95)
                 {
                     MessageBox.Show("信道设置范围：0~95");
                 }
@@ -619,10 +619,10 @@ namespace BT_Mesh
         private string findValue(string value)
         {
             string answer = "";
-            int index_a = value.IndexOf("(");
-            if (index_a > 0)
+            int index = value.IndexOf("(");
+            if (index > 0)
             {
-                answer = value.Substring(0, index_a);
+                answer = value.Substring(0, index);
             }
             return answer;
         }
@@ -865,13 +865,13 @@ private void sendBytes(byte[] command) {
         {
             if (textBoxChannel.Text != "")
             {
-                short chanel_a;
-                if (!short.TryParse(textBoxChannel.Text, out chanel_a) || chanel_a < 0 || chanel_a > 95)
+                short channel;
+                if (!short.TryParse(textBoxChannel.Text, out channel) || channel < 0 || channel > 95)
                 {
                     MessageBox.Show("信道设置范围：0~95");
                 }
                 else
-                    labelChannel.Text = "(" + ((470300000 + chanel_a * 200000) / 1000000.0) + "MHz)";
+                    labelChannel.Text = "(" + ((470300000 + channel * 200000) / 1000000.0) + "MHz)";
             }
         }
 
