@@ -374,13 +374,13 @@ namespace BT_Mesh
                int rowsCount = 0;
                // If either count attribute is missing or not a number, the table comes back with
                // only its name set.
-               if (!int.TryParse(((System.Xml.XmlElement)xNode).GetAttribute("CountOfRows").ToString(), out rowsCount))
+               if (!int.TryParse(((System.Xml.XmlElement)xNode).GetAttribute("CountOfRows"), out rowsCount))
                {
                    return dt;
                }
 
                int columsCount = 0;
-               if (!int.TryParse(((System.Xml.XmlElement)xNode).GetAttribute("CountOfColumns").ToString(), out columsCount))
+               if (!int.TryParse(((System.Xml.XmlElement)xNode).GetAttribute("CountOfColumns"), out columsCount))
                {
                    return dt;
                }
@@ -399,7 +399,7 @@ namespace BT_Mesh
                    string[] arrRow = new string[xNode.ChildNodes[0].Attributes.Count];
                    for (int j = 0; j < arrRow.Length; j++)
                    {
-                       arrRow[j] = xNode.ChildNodes[i].Attributes[j].Value.ToString();
+                       arrRow[j] = xNode.ChildNodes[i].Attributes[j].Value;
                    }
 
                    dt.Rows.Add(arrRow);

@@ -566,11 +566,7 @@ namespace BT_Mesh
                 }
                 else
                 {
-                    string send_text;
                     byte[] bytes_data_addr;
-                    // send_text is built but the frame is taken from strTobyte on the full text,
-                    // which removes spaces itself.
-                    send_text = textBoxSendArea.Text.Replace(" ", "");
                     bytes_data_addr = strTobyte(textBoxDstAddr.Text.Replace("0x", "").PadLeft(4, '0'));
 
                     byte[] bytes_send = strTobyte(textBoxSendArea.Text);
@@ -687,7 +683,7 @@ namespace BT_Mesh
                         // in the port buffer for the next event.
                         Com_Port.Read(buf, Buf_StartPosition, data_length + 8 - Buf_StartPosition);
                         Buf_StartPosition = 0;
-                        Com_ByteLength = (int)(data_length + 8);
+                        Com_ByteLength = data_length + 8;
 
                         // Frames not starting with 0x87 are consumed but not shown.
                         if (buf[0] != 0x87)
@@ -753,7 +749,7 @@ namespace BT_Mesh
             }
             catch (Exception EX)
             {
-                MessageBox.Show(EX.Message.ToString());
+                MessageBox.Show(EX.Message);
             }
             finally
             {
@@ -879,10 +875,10 @@ private void sendBytes(byte[] command) {
         void textBoxChannel_KeyPress(object sender, KeyPressEventArgs e)
         {
             //如果输入的不是数字键，也不是Backspace键，则取消该输入
-            if (!(e.KeyChar == (char)8))
+            if (!(e.KeyChar == '\b'))
             {
                 // Only the digits 0-9 and Backspace (char 8) get through as keystrokes.
-                if (e.KeyChar < (char)48 || e.KeyChar > (char)57)
+                if (e.KeyChar < '0' || e.KeyChar > '9')
                 {
                     e.Handled = true;
                 }
