@@ -150,7 +150,7 @@ namespace BT_Mesh
         private void BT_Mesh_Load(object sender, System.EventArgs e)
         {
             // The same path that DataTableAddAndSaveRows and DataTableSave write.
-            string csvPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\" + "DeviceAdded.csv";
+            string csvPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\" + deviceAdded.dt.TableName + ".csv";
             if (File.Exists(csvPath))
                 DataTableAddedOP.ImportToTable(deviceAdded.dt, csvPath, 2);
             dataGridViewDevice.DataSource = deviceAdded.dt;
